@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Welvanix.DisplayLink.Interfaces.DataRouter;
-using Welvanix.DisplayLink.Interfaces.Inputs;
 
 namespace Welvanix.DisplayLink.Graphics.Templates
 {

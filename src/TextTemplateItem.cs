@@ -10,7 +10,6 @@ using System.Runtime.Serialization;
 
 using Welvanix.DisplayLink.Interfaces.DataInput;
 using Welvanix.DisplayLink.Interfaces.DataRouter;
-using Welvanix.DisplayLink.Interfaces.Inputs;
 
 using RTF;
 

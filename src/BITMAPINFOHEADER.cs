@@ -1,0 +1,23 @@
+using System.Runtime.InteropServices;
+
+namespace Welvanix.DisplayLink.Graphics.Templates
+{
+    /// <summary>
+    /// Native BITMAPINFOHEADER layout (40 bytes). biSize must hold that size.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct BITMAPINFOHEADER
+    {
+        public int biSize;
+        public int biWidth;
+        public int biHeight;
+        public short biPlanes;
+        public short biBitCount;
+        public int biCompression;
+        public int biSizeImage;
+        public int biXPelsPerMeter;
+        public int biYPelsPerMeter;
+        public int biClrUsed;
+        public int biClrImportant;
+    }
+}

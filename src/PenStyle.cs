@@ -1,0 +1,16 @@
+namespace Welvanix.DisplayLink.Graphics.Templates
+{
+    /// <summary>
+    /// fnPenStyle values of CreatePen.
+    /// </summary>
+    public enum PenStyle
+    {
+        PS_SOLID = 0,
+        PS_DASH = 1,
+        PS_DOT = 2,
+        PS_DASHDOT = 3,
+        PS_DASHDOTDOT = 4,
+        PS_NULL = 5,
+        PS_INSIDEFRAME = 6
+    }
+}
