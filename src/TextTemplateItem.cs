@@ -672,7 +672,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                         // uses fontl; the horizontal position uses the measured width.
                         // DrawAlphaRasterText only uses left and top, so the right and bottom
                         // values here matter only to the underline.
-                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - fontl, Left + Width - rect.width, Top + Height);
+                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - fontl, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
                         break;
 
                     case ContentAlignment.BottomLeft:
@@ -684,7 +684,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                         break;
 
                     case ContentAlignment.MiddleCenter:
-                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (fontl / 2), Left + Width - rect.width, Top + (Height / 2) + (fontl / 2));
+                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (fontl / 2), Left + (Width / 2) - (rect.width / 2) + rect.width, Top + (Height / 2) + (fontl / 2));
                         break;
 
                     case ContentAlignment.MiddleLeft:
@@ -700,7 +700,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                         break;
 
                     case ContentAlignment.TopCenter:
-                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top, Left + Width - rect.width, Top + Height);
+                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
                         break;
 
                     case ContentAlignment.TopRight:
@@ -1016,7 +1016,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             switch (Alignment)
             {
                 case ContentAlignment.BottomCenter:
-                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - fontl, Left + Width - rect.width, Top + Height);
+                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - fontl, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
                     break;
 
                 case ContentAlignment.BottomLeft:
@@ -1028,7 +1028,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                     break;
 
                 case ContentAlignment.MiddleCenter:
-                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (fontl / 2), Left + Width - rect.width, Top + (Height / 2) + (fontl / 2));
+                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (fontl / 2), Left + (Width / 2) - (rect.width / 2) + rect.width, Top + (Height / 2) + (fontl / 2));
                     break;
 
                 case ContentAlignment.MiddleLeft:
@@ -1044,7 +1044,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                     break;
 
                 case ContentAlignment.TopCenter:
-                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top, Left + Width - rect.width, Top + Height);
+                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
                     break;
 
                 case ContentAlignment.TopRight:
