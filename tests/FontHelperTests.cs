@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using Welvanix.DisplayLink.Graphics.Templates;
+using Xunit;
+
+public class FontHelperTests
+{
+    [Fact]
+    public void FontComparer_SortsByGlyphWidth()
+    {
+        var fonts = new List<string> { "DisplayLink 10x14", "DisplayLink 5x7", "DisplayLink 7x9", "DisplayLink 5x12" };
+        fonts.Sort(new GDINativeMethods.FontComparer());
+        Assert.Equal(new[] { 5, 5, 7, 10 }, fonts.ConvertAll(f => int.Parse(f.Substring(12, f.IndexOf('x') - 12))));
+
+        // A name without a width cannot be ordered.
+        Assert.Throws<FormatException>(() => new GDINativeMethods.FontComparer().Compare("DisplayLink", "DisplayLink 5x7"));
+    }
+
+    [Fact]
+    public void ScaleXFormAndFontNames()
+    {
+        var xform = GDINativeMethods.GetScaleXForm(2.5f);
+        Assert.Equal(new[] { 2.5f, 0, 0, 2.5f, 0, 0 }, new[] { xform.eM11, xform.eM12, xform.eM21, xform.eM22, xform.eDx, xform.eDy });
+
+        var font = new ENUMLOGFONTEX { elfFullName = "DisplayLink 5x7", elfStyle = "Regular" };
+        Assert.Equal("ENUMLOGFONTEX   elfFullName: DisplayLink 5x7\n", font.ToString());
+    }
+}
