@@ -169,7 +169,7 @@ int DrawText(void *hdc, const uint16_t *text, int count, RECT *rect, uint32_t fo
     int n = 0;
     pthread_mutex_lock(&lock);
     obj *dc = find(hdc);
-    obj *font = dc && dc->font ? dc->font : &stock_font;
+    obj *font = dc ? dc->font : &stock_font;
     while (text && (count < 0 ? text[n] != 0 : n < count))
         n++;
     if (format & DT_CALCRECT) {
