@@ -8,8 +8,6 @@ using static Frames;
 
 public class DataItemTests
 {
-    private static bool Lit(Color c) => c.R > c.B;
-
     [Fact]
     public void DataText_ShowsLiveValueEditDefaultOrCustomDefault()
     {

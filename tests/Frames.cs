@@ -6,6 +6,9 @@ using Welvanix.DisplayLink.Graphics.Templates;
 /// </summary>
 public static class Frames
 {
+    /// <summary>Text is anti-aliased against the black background: yellow ink is judged by its dominant channel.</summary>
+    public static bool Lit(Color c) => c.R > c.B;
+
     public static int Pixel(Bitmap frame, int x, int y)
     {
         return frame.GetPixel(x, y).ToArgb();

@@ -50,15 +50,16 @@ public class TemplateEditTests
     [Fact]
     public void Align_UsesTheOutermostOrTheLargestItem()
     {
-        var items = Items(0, 0, 10, 4, 20, 10, 30, 8, 5, 30, 20, 2);
+        List<TemplateItem> Layout() => Items(0, 0, 10, 4, 20, 10, 30, 8, 5, 30, 20, 2);
+        var items = Layout();
         Assert.Equal(0, Template.AlignObjectsLeft(items));
         Assert.Equal(new[] { 0, 0, 0 }, Lefts(items));
 
-        items = Items(0, 0, 10, 4, 20, 10, 30, 8, 5, 30, 20, 2);
+        items = Layout();
         Assert.Equal(50, Template.AlignObjectsRight(items));
         Assert.Equal(new[] { 40, 20, 30 }, Lefts(items));
 
-        items = Items(0, 0, 10, 4, 20, 10, 30, 8, 5, 30, 20, 2);
+        items = Layout();
         Assert.Equal(35, Template.AlignObjectsCenter(items));
         Assert.Equal(new[] { 30, 20, 25 }, Lefts(items));
 
@@ -66,11 +67,11 @@ public class TemplateEditTests
         Assert.Equal(5, Template.AlignObjectsTop(items));
         Assert.Equal(new[] { 5, 5, 5 }, Tops(items));
 
-        items = Items(0, 0, 10, 4, 20, 10, 30, 8, 5, 30, 20, 2);
+        items = Layout();
         Assert.Equal(32, Template.AlignObjectsBottom(items));
         Assert.Equal(new[] { 28, 24, 30 }, Tops(items));
 
-        items = Items(0, 0, 10, 4, 20, 10, 30, 8, 5, 30, 20, 2);
+        items = Layout();
         Assert.Equal(14, Template.AlignObjectsMiddle(items));
         Assert.Equal(new[] { 12, 10, 13 }, Tops(items));
 

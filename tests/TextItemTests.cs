@@ -6,8 +6,6 @@ using static Frames;
 
 public class TextItemTests
 {
-    // Text is anti-aliased against the black background: ink is judged by its dominant channel.
-    private static bool Lit(Color c) => c.R > c.B;
     private static bool Blue(Color c) => c.B > c.R;
     private static readonly Color Dim = Color.FromArgb(189, 189, 0);   // Yellow at three quarters
 
