@@ -16,10 +16,12 @@ namespace Welvanix.DisplayLink.Graphics.Templates
 	{
         /// <summary>
         /// Draw offset of the cached scaled image. It is only recomputed together with
-        /// transGraphic.
+        /// transGraphic, as is the item box that both were made for.
         /// </summary>
         private int newLeft;
         private int newTop;
+        [NonSerialized]
+        private Rectangle scaledBox;
 
         [OptionalField(VersionAdded = 7)]
         private int? _repeatOffset;
@@ -116,11 +118,12 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             }
             else
             {
-                // The scaled copy is rebuilt only when no copy exists or the router returns a
-                // different Bitmap instance. Comparison is by reference.
-                if ((transGraphic == null) || (graphic != image))
+                // The scaled copy is rebuilt only when no copy exists, the router returns a
+                // different Bitmap instance (compared by reference) or the item box has changed.
+                if ((transGraphic == null) || (graphic != image) || (scaledBox != new Rectangle(Left, Top, Width, Height)))
                 {
                     graphic = image;
+                    scaledBox = new Rectangle(Left, Top, Width, Height);
 
                     Size oldSize = graphic.Size;
                     Size newSize = new Size(Width, Height);
@@ -147,6 +150,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                         newLeft = Left + ((newSize.Width - newWidth) / 2);
                     }
 
+                    transGraphic?.Dispose();
                     transGraphic = new Bitmap(graphic, newWidth, newHeight);
                 }
 

@@ -4,15 +4,16 @@ using System.Text;
 namespace Welvanix.DisplayLink.Graphics.Templates
 {
 	/// <summary>
-	/// Field order and the fixed 32-character strings define the native layout read in the font
-	/// enumeration callback. Changing either shifts every field after it.
+	/// Field order and the fixed 64-character full name and 32-character strings define the native
+	/// layout read in the font enumeration callback. Changing either shifts every field after it.
 	/// </summary>
 	public struct ENUMLOGFONTEX
 	{
 		const int LF_FACESIZE = 32;
+		const int LF_FULLFACESIZE = 64;
 
 		public LOGFONT elfLogFont;
-		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = LF_FACESIZE)]
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = LF_FULLFACESIZE)]
 		public string elfFullName;
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = LF_FACESIZE)]
 		public string elfStyle;

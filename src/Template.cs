@@ -948,6 +948,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             var brushSerializer = new BrushSeralizer();
             surrogateSelector.AddSurrogate(typeof(SolidBrush), new StreamingContext(StreamingContextStates.All), brushSerializer);
             bf.SurrogateSelector = surrogateSelector;
+            bf.Binder = new TemplateSerializationBinder();
 
             Template loaded = new Template(width, height);
 
@@ -1005,6 +1006,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             var brushSerializer = new BrushSeralizer();
             surrogateSelector.AddSurrogate(typeof(SolidBrush), new StreamingContext(StreamingContextStates.All), brushSerializer);
             bf.SurrogateSelector = surrogateSelector;
+            bf.Binder = new TemplateSerializationBinder();
 
             Template loaded = new Template();
 

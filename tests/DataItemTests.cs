@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using Welvanix.DisplayLink.Graphics.Templates;
 using Welvanix.DisplayLink.Interfaces.DataInput;
 using Xunit;
@@ -112,9 +113,17 @@ public class DataItemTests
 
         Assert.Equal(new Rectangle(10, 12, 10, 5), Ink(RenderEdit(item, router), Color.Red));
 
-        // A new bitmap from the router replaces the cached copy.
+        // A new bitmap from the router replaces the cached copy, and the old copy is freed.
+        var scaled = typeof(GraphicTemplateItem).GetField("transGraphic", BindingFlags.NonPublic | BindingFlags.Instance);
+        var oldCopy = (Bitmap)scaled.GetValue(item);
         router.Bitmaps["LOGO"] = Solid(10, 20, Color.Blue);
         Assert.Equal(new Rectangle(12, 10, 5, 10), Ink(RenderEdit(item, router), Color.Blue));
+        Assert.Throws<System.ArgumentException>(() => oldCopy.Width);
+
+        // Moving or resizing the item places and sizes the same bitmap anew.
+        item.Left = 30;
+        item.Height = 20;
+        Assert.Equal(new Rectangle(30, 10, 10, 20), Ink(RenderEdit(item, router), Color.Blue));
 
         // No bitmap: the default text in edit mode, inside the box; nothing live.
         router.Bitmaps.Clear();

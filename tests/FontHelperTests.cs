@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Text;
 using Welvanix.DisplayLink.Graphics.Templates;
 using Xunit;
 
@@ -24,5 +26,16 @@ public class FontHelperTests
 
         var font = new ENUMLOGFONTEX { elfFullName = "DisplayLink 5x7", elfStyle = "Regular" };
         Assert.Equal("ENUMLOGFONTEX   elfFullName: DisplayLink 5x7\n", font.ToString());
+
+        // The record as the font enumeration hands it in: a LOGFONT (60 bytes), a 64-byte full name,
+        // then the 32-byte style and script.
+        const string fullName = "DisplayLink 5x7 Regular Condensed Narrow";
+        byte[] native = new byte[60 + 64 + 32 + 32];
+        Encoding.ASCII.GetBytes(fullName).CopyTo(native, 60);
+        Encoding.ASCII.GetBytes("Bold").CopyTo(native, 124);
+        var pinned = GCHandle.Alloc(native, GCHandleType.Pinned);
+        var record = (ENUMLOGFONTEX)Marshal.PtrToStructure(pinned.AddrOfPinnedObject(), typeof(ENUMLOGFONTEX));
+        pinned.Free();
+        Assert.Equal((fullName, "Bold"), (record.elfFullName, record.elfStyle));
     }
 }

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Welvanix.DisplayLink.Graphics.Templates;
 using Xunit;
 
@@ -80,6 +81,12 @@ public class SaveLoadTests
 
         string corrupt = Path.GetTempFileName();
         File.WriteAllBytes(corrupt, Enumerable.Range(0, 64).Select(i => (byte)(i * 7)).ToArray());
+        Assert.Throws<SerializationException>(() => Template.LoadFromFile(corrupt, 10, 10));
+        Assert.Throws<SerializationException>(() => Template.LoadFromFile(corrupt));
+
+        // A file that holds something other than a template is refused before it is read.
+        using (var stream = File.Create(corrupt))
+            new BinaryFormatter().Serialize(stream, new System.Version(1, 2));
         Assert.Throws<SerializationException>(() => Template.LoadFromFile(corrupt, 10, 10));
         Assert.Throws<SerializationException>(() => Template.LoadFromFile(corrupt));
         File.Delete(corrupt);
