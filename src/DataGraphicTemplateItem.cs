@@ -102,13 +102,15 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 g.ResetTransform();
 
                 // The clip keeps the label inside the item's box in device pixels.
-                g.Clip = new Region(new Rectangle(this.Left * scaleFactor, this.Top * scaleFactor, this.Width * scaleFactor, this.Height * scaleFactor));
+                using (Region clip = new Region(new Rectangle(this.Left * scaleFactor, this.Top * scaleFactor, this.Width * scaleFactor, this.Height * scaleFactor)))
+                    g.Clip = clip;
 
                 PointF p = new PointF((this.Left + 2) * scaleFactor, this.Top * scaleFactor);
                 if (EditMode)
                 {
                     string errorData = dataRouter.GetDataItemDefaultFromClass(SourceClass, Code, Source, Index, RepeatOffset, Options);
-                    g.DrawString(errorData, new Font("Arial", 8.0F), Brushes.White, p);
+                    using (Font labelFont = new Font("Arial", 8.0F))
+                        g.DrawString(errorData, labelFont, Brushes.White, p);
                 }
 
                 g.ResetClip();

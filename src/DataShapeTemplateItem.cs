@@ -66,16 +66,17 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                             }
 
                             // The first two dots use FontColor and the third uses BackgroundColor.
-                            g.FillEllipse(new SolidBrush((i < 2) ? FontColor : BackgroundColor),
-                                calcLeft, Top, Height, Height);
+                            using (SolidBrush dotBrush = new SolidBrush((i < 2) ? FontColor : BackgroundColor))
+                                g.FillEllipse(dotBrush, calcLeft, Top, Height, Height);
 
                             if (Thickness > 0.0F)
                             {
                                 // The outline is inset by half the pen width so the stroke stays
                                 // inside the Height square.
-                                g.DrawEllipse(new Pen(OutlineColor, Thickness),
-                                    calcLeft + (Thickness / 2.0F), Top + (Thickness / 2.0F),
-                                    Height - Thickness, Height - Thickness);
+                                using (Pen outlinePen = new Pen(OutlineColor, Thickness))
+                                    g.DrawEllipse(outlinePen,
+                                        calcLeft + (Thickness / 2.0F), Top + (Thickness / 2.0F),
+                                        Height - Thickness, Height - Thickness);
                             }
                         }
                     }
@@ -109,19 +110,20 @@ namespace Welvanix.DisplayLink.Graphics.Templates
 
                         if (data[i] == IN_USE)
                         {
-                            g.FillEllipse(new SolidBrush(FontColor),
-                                calcLeft, Top, Height, Height);
+                            using (SolidBrush shotBrush = new SolidBrush(FontColor))
+                                g.FillEllipse(shotBrush, calcLeft, Top, Height, Height);
                         }
                         else if (data[i] == USED)
                         {
-                            g.FillEllipse(new SolidBrush(BackgroundColor),
-                                calcLeft, Top, Height, Height);
+                            using (SolidBrush shotBrush = new SolidBrush(BackgroundColor))
+                                g.FillEllipse(shotBrush, calcLeft, Top, Height, Height);
                         }
                         else if (Thickness > 0.0F)
                         {
-                            g.DrawEllipse(new Pen(OutlineColor, Thickness),
-                                calcLeft + (Thickness / 2.0F), Top + (Thickness / 2.0F),
-                                Height - Thickness, Height - Thickness);
+                            using (Pen outlinePen = new Pen(OutlineColor, Thickness))
+                                g.DrawEllipse(outlinePen,
+                                    calcLeft + (Thickness / 2.0F), Top + (Thickness / 2.0F),
+                                    Height - Thickness, Height - Thickness);
                         }
                     }
                 }

@@ -331,9 +331,14 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 format.Alignment = StringAlignment.Center;
                 format.LineAlignment = StringAlignment.Center;
                 frameGraphics.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
-                Font pf = FindFont(frameGraphics, "Demo Mode", rect.Size, new Font("Arial", 20, FontStyle.Bold));
+                Font preferedFont = new Font("Arial", 20, FontStyle.Bold);
+                Font pf = FindFont(frameGraphics, "Demo Mode", rect.Size, preferedFont);
                 Brush myBrush = new SolidBrush(Color.FromArgb(127, 255, 255, 255));
                 frameGraphics.DrawString("Demo Mode", pf, myBrush, rect, format);
+                myBrush.Dispose();
+                pf.Dispose();
+                preferedFont.Dispose();
+                format.Dispose();
             }
 
             IntPtr hbmSrc = this.frame.GetHbitmap();
@@ -384,6 +389,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 {
                     HatchBrush hb = new HatchBrush(HatchStyle.LargeCheckerBoard, Color.White, Color.Gray);
                     workingGraphics.FillRectangle(hb, new RectangleF(0, 0, (float)this.Width, (float)Height));
+                    hb.Dispose();
                 }
 
                 else

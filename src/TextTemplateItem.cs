@@ -60,6 +60,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 {
                     fontName = value;
                     GDINativeMethods.DeleteObject(gdiFont);
+                    fontToUse?.Dispose();
                     fontToUse = null;
                     gdiFont = IntPtr.Zero;
 
@@ -89,6 +90,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 {
                     fontSize = value;
                     GDINativeMethods.DeleteObject(gdiFont);
+                    fontToUse?.Dispose();
                     fontToUse = null;
                     gdiFont = IntPtr.Zero;
 
@@ -116,6 +118,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 if (fontBold != value)
                 {
                     GDINativeMethods.DeleteObject(gdiFont);
+                    fontToUse?.Dispose();
                     fontToUse = null;
                     gdiFont = IntPtr.Zero;
                     fontBold = value;
@@ -138,6 +141,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 if (fontItalic != value)
                 {
                     GDINativeMethods.DeleteObject(gdiFont);
+                    fontToUse?.Dispose();
                     fontToUse = null;
                     gdiFont = IntPtr.Zero;
                     fontItalic = value;
@@ -157,6 +161,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 if (fontUnderline != value)
                 {
                     GDINativeMethods.DeleteObject(gdiFont);
+                    fontToUse?.Dispose();
                     fontToUse = null;
                     gdiFont = IntPtr.Zero;
                     fontUnderline = value;
@@ -173,6 +178,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 if (fontStrikeout != value)
                 {
                     GDINativeMethods.DeleteObject(gdiFont);
+                    fontToUse?.Dispose();
                     fontToUse = null;
                     gdiFont = IntPtr.Zero;
                     fontStrikeout = value;
@@ -354,6 +360,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             {
                 Pen fontPen = FontDim ? new Pen(dimFontColor, 3) : new Pen(FontColor, 3);
                 g.DrawLine(fontPen, rect.left, rect.bottom - rect.height / 4, rect.right, rect.top + 5 * (rect.height / 16));
+                fontPen.Dispose();
             }
         }
 
@@ -574,6 +581,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             }
 
             g.ResetClip();
+            format.Dispose();
         }
 
         /// <summary>
@@ -765,7 +773,8 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             // draw the underline with GDI+ (after we've released our device context) as this is antialiased
             // under an internal call to DrawText as it's not antialiased
             if (FontUnderline)
-                g.DrawLine(new Pen(FontColor), rect.left, rect.bottom, rect.right - 2, rect.bottom);
+                using (Pen underlinePen = new Pen(FontColor))
+                    g.DrawLine(underlinePen, rect.left, rect.bottom, rect.right - 2, rect.bottom);
         }
 
         /// <summary>
@@ -1105,7 +1114,8 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             // draw the underline with GDI+ (after we've released our device context) as this is antialiased
             // under an internal call to DrawText as it's not antialiased
             if (FontUnderline)
-                g.DrawLine(new Pen(FontColor), rect.left, rect.bottom, rect.right - 2, rect.bottom);
+                using (Pen underlinePen = new Pen(FontColor))
+                    g.DrawLine(underlinePen, rect.left, rect.bottom, rect.right - 2, rect.bottom);
 
             g.ResetClip();
         }
@@ -1256,6 +1266,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             }
 
             g.ResetClip();
+            format.Dispose();
         }
 
         /// <summary>
@@ -1385,6 +1396,11 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 if (isDisposing)
                 {
                     // get rid of managed resources
+                    fontToUse?.Dispose();
+                    fontBrush?.Dispose();
+                    dimFontBrush?.Dispose();
+                    backgroundBrush?.Dispose();
+                    outlineBrush?.Dispose();
                     isDisposed = true;
                 }
 
