@@ -122,10 +122,11 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             {
                 // The scaled copy is rebuilt only when no copy exists, the router returns a
                 // different Bitmap instance (compared by reference) or the item box has changed.
-                if ((transGraphic == null) || (graphic != image) || (scaledBox != new Rectangle(Left, Top, Width, Height)))
+                Rectangle box = new Rectangle(Left, Top, Width, Height);
+                if ((transGraphic == null) || (graphic != image) || (scaledBox != box))
                 {
                     graphic = image;
-                    scaledBox = new Rectangle(Left, Top, Width, Height);
+                    scaledBox = box;
 
                     Size oldSize = graphic.Size;
                     Size newSize = new Size(Width, Height);
