@@ -371,8 +371,6 @@ namespace Welvanix.DisplayLink.Graphics.Templates
         /// </summary>
         private void DrawTextGdiPlusOutline(System.Drawing.Graphics g, IDataRouter dataRouter, ref RECT rect)
         {
-            const int AntiAliasThreshold = 16;
-
             if (fontToUse == null)
             {
                 var style = FontStyle.Regular;
@@ -598,7 +596,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             var gdiWeight = FontBold == true ? 700 : 0;
             var gdiItalic = FontItalic == true ? 1U : 0U;
 
-            var format = 2048U; // DT_NOPREFIX
+            uint format = GDINativeMethods.DT_NOPREFIX;
 
             if (gdiFont == IntPtr.Zero)
             {
@@ -624,17 +622,17 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 case ContentAlignment.TopCenter:
                 case ContentAlignment.MiddleCenter:
                 case ContentAlignment.BottomCenter:
-                    format |= 1; // DT_CENTER
+                    format |= GDINativeMethods.DT_CENTER;
                     break;
 
                 case ContentAlignment.TopRight:
                 case ContentAlignment.MiddleRight:
                 case ContentAlignment.BottomRight:
-                    format |= 2; // DT_RIGHT
+                    format |= GDINativeMethods.DT_RIGHT;
                     break;
 
                 default:
-                    format |= 0; // DT_LEFT
+                    format |= GDINativeMethods.DT_LEFT;
                     break;
             }
 
@@ -654,7 +652,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 GDINativeMethods.SelectObject(gDC, gdiFont);
 
                 // DrawText returns the text height. It is kept as fontl for vertical placement.
-                int fontl = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | 0x400);
+                int fontl = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | GDINativeMethods.DT_CALCRECT);
 
                 // Width or Height of -1 means "auto-size on the next draw". It is set by the
                 // property setters in edit mode. The +2 pads the measured rect for the outline
@@ -802,10 +800,10 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 {
                     var bf = new BLENDFUNCTION
                     {
-                        BlendOp = 0,//AC_SRC_OVER,
+                        BlendOp = GDINativeMethods.AC_SRC_OVER,
                         BlendFlags = 0,
                         SourceConstantAlpha = 255,
-                        AlphaFormat = 1// AC_SRC_ALPHA
+                        AlphaFormat = GDINativeMethods.AC_SRC_ALPHA
                     };
 
                     // at this point we can draw it to our screen DC, with alpha blending.
@@ -845,7 +843,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             var r = new RECT(0, 0, 0, 0);
 
             // calculate the size, and offsets required to center the text and outline.
-            GDINativeMethods.DrawText(hMemDC, text, aLen, ref r, format | 0x400);
+            GDINativeMethods.DrawText(hMemDC, text, aLen, ref r, format | GDINativeMethods.DT_CALCRECT);
             drawnSize.Width = r.width;
             drawnSize.Height = r.height;
 
@@ -884,9 +882,9 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                     // The background is opaque black (OPAQUE mode, colour 0), so any byte left at
                     // 0 is an unlit pixel.
                     GDINativeMethods.SetBkColor(hMemDC, 0);
-                    GDINativeMethods.SetBkMode(hMemDC, 2); // OPAQUE
-                    // 0x100 is DT_NOCLIP. The rect was already sized by the measuring pass.
-                    GDINativeMethods.DrawText(hMemDC, text, aLen, ref r, format | 0x100);
+                    GDINativeMethods.SetBkMode(hMemDC, GDINativeMethods.OPAQUE);
+                    // The rect was already sized by the measuring pass.
+                    GDINativeMethods.DrawText(hMemDC, text, aLen, ref r, format | GDINativeMethods.DT_NOCLIP);
 
                     var bits2 = (byte*)bits.ToPointer();
 
@@ -946,7 +944,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
         {
             var gdiWeight = FontBold == true ? 700 : 0;
             var gdiItalic = FontItalic == true ? 1U : 0U;
-            var format = 2048U; // DT_NOPREFIX
+            uint format = GDINativeMethods.DT_NOPREFIX;
 
             if (gdiFont == IntPtr.Zero)
             {
@@ -986,21 +984,21 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.BottomCenter:
-                        format |= 1; // DT_CENTER
+                        format |= GDINativeMethods.DT_CENTER;
                         break;
 
                     case ContentAlignment.TopRight:
                     case ContentAlignment.MiddleRight:
                     case ContentAlignment.BottomRight:
-                        format |= 2; // DT_RIGHT
+                        format |= GDINativeMethods.DT_RIGHT;
                         break;
 
                     default:
-                        format |= 0; // DT_LEFT
+                        format |= GDINativeMethods.DT_LEFT;
                         break;
                 }
 
-                fontl = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | 0x400);
+                fontl = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | GDINativeMethods.DT_CALCRECT);
             }
             finally
             {
@@ -1126,8 +1124,6 @@ namespace Welvanix.DisplayLink.Graphics.Templates
         /// </summary>
         private void DrawTextGdiPlusNoOutline(System.Drawing.Graphics g, IDataRouter dataRouter, out RECT rect)
         {
-            const int AntiAliasThreshold = 16;
-
             // set anti-aliasing on for larger fonts
             if (FontSize > AntiAliasThreshold)
                 g.TextRenderingHint = TextRenderingHint.AntiAlias;
@@ -1278,8 +1274,6 @@ namespace Welvanix.DisplayLink.Graphics.Templates
         /// </summary>
         private void DrawRichTextGdiPlusNoOutline(System.Drawing.Graphics g, IDataRouter dataRouter, out RECT rect)
         {
-            const int AntiAliasThreshold = 16;
-
             // set anti-aliasing on for larger fonts
             if (FontSize > AntiAliasThreshold)
                 g.TextRenderingHint = TextRenderingHint.AntiAlias;
