@@ -388,7 +388,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 if (this.Background == Color.Transparent && this.EditMode | drawHatch)
                 {
                     HatchBrush hb = new HatchBrush(HatchStyle.LargeCheckerBoard, Color.White, Color.Gray);
-                    workingGraphics.FillRectangle(hb, new RectangleF(0, 0, (float)this.Width, (float)Height));
+                    workingGraphics.FillRectangle(hb, new RectangleF(0, 0, this.Width, Height));
                     hb.Dispose();
                 }
 
@@ -932,7 +932,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
         {
             BinaryFormatter bf = new BinaryFormatter();
             var surrogateSelector = new SurrogateSelector();
-            var brushSerializer = new BrushSeralizer();
+            var brushSerializer = new BrushSerializer();
             surrogateSelector.AddSurrogate(typeof(SolidBrush), new StreamingContext(StreamingContextStates.All), brushSerializer);
             bf.SurrogateSelector = surrogateSelector;
 
@@ -951,7 +951,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
         {
             BinaryFormatter bf = new BinaryFormatter();
             var surrogateSelector = new SurrogateSelector();
-            var brushSerializer = new BrushSeralizer();
+            var brushSerializer = new BrushSerializer();
             surrogateSelector.AddSurrogate(typeof(SolidBrush), new StreamingContext(StreamingContextStates.All), brushSerializer);
             bf.SurrogateSelector = surrogateSelector;
             bf.Binder = new TemplateSerializationBinder();
@@ -1009,7 +1009,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
         {
             BinaryFormatter bf = new BinaryFormatter();
             var surrogateSelector = new SurrogateSelector();
-            var brushSerializer = new BrushSeralizer();
+            var brushSerializer = new BrushSerializer();
             surrogateSelector.AddSurrogate(typeof(SolidBrush), new StreamingContext(StreamingContextStates.All), brushSerializer);
             bf.SurrogateSelector = surrogateSelector;
             bf.Binder = new TemplateSerializationBinder();
@@ -1057,7 +1057,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             }
         }
 
-        private class BrushSeralizer : ISerializationSurrogate
+        private class BrushSerializer : ISerializationSurrogate
         {
             public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
             {
@@ -1077,12 +1077,12 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             {
                 if(info.GetString("BrushType") == "SolidBrush")
                 {
-                    byte viewA = info.GetByte("Color_A");
-                    byte viewB = info.GetByte("Color_B");
-                    byte viewG = info.GetByte("Color_G");
-                    byte viewR = info.GetByte("Color_R");
+                    byte alpha = info.GetByte("Color_A");
+                    byte blue = info.GetByte("Color_B");
+                    byte green = info.GetByte("Color_G");
+                    byte red = info.GetByte("Color_R");
 
-                    obj = new SolidBrush(Color.FromArgb(viewA, viewR, viewG, viewB));
+                    obj = new SolidBrush(Color.FromArgb(alpha, red, green, blue));
                 }
 
                 return obj;

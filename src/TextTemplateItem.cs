@@ -651,8 +651,8 @@ namespace Welvanix.DisplayLink.Graphics.Templates
 
                 GDINativeMethods.SelectObject(gDC, gdiFont);
 
-                // DrawText returns the text height. It is kept as fontl for vertical placement.
-                int fontl = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | GDINativeMethods.DT_CALCRECT);
+                // DrawText returns the text height. It is kept as textHeight for vertical placement.
+                int textHeight = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | GDINativeMethods.DT_CALCRECT);
 
                 // Width or Height of -1 means "auto-size on the next draw". It is set by the
                 // property setters in edit mode. The +2 pads the measured rect for the outline
@@ -675,30 +675,30 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 {
                     case ContentAlignment.BottomCenter:
                         // Turns the measured rect into the on-screen rect. The vertical position
-                        // uses fontl; the horizontal position uses the measured width.
+                        // uses textHeight; the horizontal position uses the measured width.
                         // DrawAlphaRasterText only uses left and top, so the right and bottom
                         // values here matter only to the underline.
-                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - fontl, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
+                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - textHeight, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
                         break;
 
                     case ContentAlignment.BottomLeft:
-                        rect = new RECT(Left, Top + Height - fontl, Left + Width, Top + Height);
+                        rect = new RECT(Left, Top + Height - textHeight, Left + Width, Top + Height);
                         break;
 
                     case ContentAlignment.BottomRight:
-                        rect = new RECT(Left + Width - rect.width, Top + Height - fontl, Left + Width, Top + Height);
+                        rect = new RECT(Left + Width - rect.width, Top + Height - textHeight, Left + Width, Top + Height);
                         break;
 
                     case ContentAlignment.MiddleCenter:
-                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (fontl / 2), Left + (Width / 2) - (rect.width / 2) + rect.width, Top + (Height / 2) + (fontl / 2));
+                        rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (textHeight / 2), Left + (Width / 2) - (rect.width / 2) + rect.width, Top + (Height / 2) + (textHeight / 2));
                         break;
 
                     case ContentAlignment.MiddleLeft:
-                        rect = new RECT(Left, Top + (Height / 2) - (fontl / 2), Left + Width, Top + (Height / 2) + (fontl / 2));
+                        rect = new RECT(Left, Top + (Height / 2) - (textHeight / 2), Left + Width, Top + (Height / 2) + (textHeight / 2));
                         break;
 
                     case ContentAlignment.MiddleRight:
-                        rect = new RECT(Left + Width - rect.width, Top + (Height / 2) - (fontl / 2), Left + Width, Top + (Height / 2) + (fontl / 2));
+                        rect = new RECT(Left + Width - rect.width, Top + (Height / 2) - (textHeight / 2), Left + Width, Top + (Height / 2) + (textHeight / 2));
                         break;
 
                     case ContentAlignment.TopLeft:
@@ -861,23 +861,23 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 bitmapHeader.biBitCount = 32;
                 bitmapHeader.biCompression = 0;// BI_RGB;
 
-                var ztsBmInfo = new BITMAPINFO();
-                ztsBmInfo.bmiHeader = bitmapHeader;
+                var bitmapInfo = new BITMAPINFO();
+                bitmapInfo.bmiHeader = bitmapHeader;
 
                 IntPtr bits;
 
-                hTextBmp = GDINativeMethods.CreateDIBSection(hMemDC, ref ztsBmInfo, 0, out bits, IntPtr.Zero, 0);
+                hTextBmp = GDINativeMethods.CreateDIBSection(hMemDC, ref bitmapInfo, 0, out bits, IntPtr.Zero, 0);
                 var hOldMemBmp = GDINativeMethods.SelectObject(hMemDC, hTextBmp);
 
                 if (hOldMemBmp != IntPtr.Zero)
                 {
                     // make RGB = 0 avoid the trap /reset by CreateDib
-                    var texcolor = Color.FromArgb(
+                    var textColor = Color.FromArgb(
                       color.R >= 1 ? color.R : 1,
                       color.G >= 1 ? color.G : 1,
                       color.B >= 1 ? color.B : 1);
 
-                    GDINativeMethods.SetTextColor(hMemDC, ColorTranslator.ToWin32(texcolor));
+                    GDINativeMethods.SetTextColor(hMemDC, ColorTranslator.ToWin32(textColor));
                     
                     // The background is opaque black (OPAQUE mode, colour 0), so any byte left at
                     // 0 is an unlit pixel.
@@ -965,7 +965,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 throw new Exception(string.Format("{0}, {1}, {2}, {3}, {4}", Left, Top, Width, Height, FontName), E);
             }
 
-            int fontl;
+            int textHeight;
             var gDC = g.GetHdc();
             try
             {
@@ -998,7 +998,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                         break;
                 }
 
-                fontl = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | GDINativeMethods.DT_CALCRECT);
+                textHeight = GDINativeMethods.DrawText(gDC, TextToDraw, -1, ref rect, format | GDINativeMethods.DT_CALCRECT);
             }
             finally
             {
@@ -1023,27 +1023,27 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             switch (Alignment)
             {
                 case ContentAlignment.BottomCenter:
-                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - fontl, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
+                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + Height - textHeight, Left + (Width / 2) - (rect.width / 2) + rect.width, Top + Height);
                     break;
 
                 case ContentAlignment.BottomLeft:
-                    rect = new RECT(Left, Top + Height - fontl, Left + Width, Top + Height);
+                    rect = new RECT(Left, Top + Height - textHeight, Left + Width, Top + Height);
                     break;
 
                 case ContentAlignment.BottomRight:
-                    rect = new RECT(Left + Width - rect.width, Top + Height - fontl, Left + Width, Top + Height);
+                    rect = new RECT(Left + Width - rect.width, Top + Height - textHeight, Left + Width, Top + Height);
                     break;
 
                 case ContentAlignment.MiddleCenter:
-                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (fontl / 2), Left + (Width / 2) - (rect.width / 2) + rect.width, Top + (Height / 2) + (fontl / 2));
+                    rect = new RECT(Left + (Width / 2) - (rect.width / 2), Top + (Height / 2) - (textHeight / 2), Left + (Width / 2) - (rect.width / 2) + rect.width, Top + (Height / 2) + (textHeight / 2));
                     break;
 
                 case ContentAlignment.MiddleLeft:
-                    rect = new RECT(Left, Top + (Height / 2) - (fontl / 2), Left + Width, Top + (Height / 2) + (fontl / 2));
+                    rect = new RECT(Left, Top + (Height / 2) - (textHeight / 2), Left + Width, Top + (Height / 2) + (textHeight / 2));
                     break;
 
                 case ContentAlignment.MiddleRight:
-                    rect = new RECT(Left + Width - rect.width, Top + (Height / 2) - (fontl / 2), Left + Width, Top + (Height / 2) + (fontl / 2));
+                    rect = new RECT(Left + Width - rect.width, Top + (Height / 2) - (textHeight / 2), Left + Width, Top + (Height / 2) + (textHeight / 2));
                     break;
 
                 case ContentAlignment.TopLeft:
@@ -1281,7 +1281,7 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 g.TextRenderingHint = TextRenderingHint.SingleBitPerPixel;
 
             string fontName;
-            RTFFont gafont;
+            RTFFont rtfFont;
 
             if (fontToUse == null)
             {
@@ -1305,11 +1305,11 @@ namespace Welvanix.DisplayLink.Graphics.Templates
 
             try
             {
-                gafont = (RTFFont)Enum.Parse(typeof(RTFFont), fontName, true);
+                rtfFont = (RTFFont)Enum.Parse(typeof(RTFFont), fontName, true);
             }
             catch (Exception)
             {
-                gafont = default(RTFFont);
+                rtfFont = default(RTFFont);
             }
 
             if (fontBrush == null)
@@ -1329,25 +1329,25 @@ namespace Welvanix.DisplayLink.Graphics.Templates
             var msgPart = TextToDraw.Substring(i + 1);
             var parts = new List<Tuple<string, int>>();
 
-            foreach (var aP in msgPart.Split(' '))
+            foreach (var word in msgPart.Split(' '))
             {
                 int mode;
 
-                if (aP.StartsWith("@"))
+                if (word.StartsWith("@"))
                     mode = 1;
-                else if (aP.StartsWith("#"))
+                else if (word.StartsWith("#"))
                     mode = 2;
                 else
                     mode = 0;
 
-                parts.Add(new Tuple<string, int>(aP, mode));
+                parts.Add(new Tuple<string, int>(word, mode));
             }
 
             RTFBuilder sb = new RTFBuilder();
 
             // This sets the starting font and colour before the bold sender text is appended.
-            sb.FontSize(fontSize).Font(gafont).ForeColor(FontColor);
-            sb.FontSize(fontSize).Font(gafont).ForeColor(FontColor).FontStyle(FontStyle.Bold).Append(namePart);
+            sb.FontSize(fontSize).Font(rtfFont).ForeColor(FontColor);
+            sb.FontSize(fontSize).Font(rtfFont).ForeColor(FontColor).FontStyle(FontStyle.Bold).Append(namePart);
 
             foreach (var p in parts)
             {
@@ -1356,13 +1356,13 @@ namespace Welvanix.DisplayLink.Graphics.Templates
                 switch (mode)
                 {
                     case 1:
-                        sb.FontSize(fontSize).Font(gafont).ForeColor(Color.CadetBlue).AppendFormat("{0} ", p.Item1); break;
+                        sb.FontSize(fontSize).Font(rtfFont).ForeColor(Color.CadetBlue).AppendFormat("{0} ", p.Item1); break;
 
                     case 2:
-                        sb.FontSize(fontSize).Font(gafont).ForeColor(Color.Chocolate).AppendFormat("{0} ", p.Item1); break;
+                        sb.FontSize(fontSize).Font(rtfFont).ForeColor(Color.Chocolate).AppendFormat("{0} ", p.Item1); break;
 
                     default:
-                        sb.FontSize(fontSize).Font(gafont).ForeColor(FontColor).AppendFormat("{0} ", p.Item1); break;
+                        sb.FontSize(fontSize).Font(rtfFont).ForeColor(FontColor).AppendFormat("{0} ", p.Item1); break;
                 }
             }
 
